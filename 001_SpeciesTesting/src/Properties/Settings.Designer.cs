@@ -1,0 +1,19 @@
+using System.Configuration;
+using System.CodeDom.Compiler;
+using System.Runtime.CompilerServices;
+
+namespace SpeciesTesting.Properties
+{
+    [CompilerGenerated]
+    [GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "12.0.0.0")]
+    internal sealed partial class Settings : ApplicationSettingsBase
+    {
+
+        private static Settings defaultInstance = (Settings)Synchronized(new Settings());
+
+        public static Settings Default
+        {
+            get { return defaultInstance; }
+        }
+    }
+}

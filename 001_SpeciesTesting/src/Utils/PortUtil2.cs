@@ -1,0 +1,115 @@
+using System;
+using System.IO.Ports;
+using System.Configuration;
+
+namespace SpeciesTesting.Utils
+{
+    /// <summary>
+    /// 功能描述    ： 读取com口上电子秤的数据
+    /// </summary>
+    public class PortUtil2
+    {
+        //全局变量
+        public static SerialPort com = new SerialPort();
+        private static SerialPort ComDevice = new SerialPort();
+        private static string[] getbyteToHexStr = null;
+        public static string ret = "0.000";
+        //函数
+        public static bool OpenCom(string portname)
+        {
+            // A missing key converts to 0, which the port rejects inside the try so OpenCom
+            // returns false; a non-numeric value throws here, outside the try, to the caller.
+            int tmpbaudrate = Convert.ToInt32(ConfigurationManager.AppSettings["WeightBaudRate"]);
+            int tmpdatabits = Convert.ToInt32(ConfigurationManager.AppSettings["WeightDataBits"]);
+
+            try
+            {
+                com.BaudRate = tmpbaudrate;
+                com.DataBits = tmpdatabits;
+                com.PortName = portname;
+                com.StopBits = StringUtil.StopBits;
+                com.Parity = StringUtil.Parity;
+                com.ReadTimeout = StringUtil.TimeOut;
+
+                // Clears the previous reading so a newly opened port never shows a weight left
+                // over from another port.
+                getbyteToHexStr = null;
+                ret = "0.000";
+
+                com.Open();
+                if (!com.IsOpen)
+                {
+                    return false;
+                }
+                else { return true; }
+
+            }
+            catch (Exception e)
+            {
+                StringUtil.WriteLog(e.ToString());
+                return false;
+            }
+        }
+        public static string ReceiveDataArray()
+        {
+            try
+            {
+                // The pause lets the scale's bytes pile up before BytesToRead is taken; only bytes
+                // already received are read.
+                System.Threading.Thread.Sleep(StringUtil.ShortWaitTime);
+
+                ret = "0.000";
+                if (!com.IsOpen) { return ret; }
+                int n = com.BytesToRead;
+                byte[] buf = new byte[n];
+                com.Read(buf, 0, n);
+
+                int cc = 0;
+                getbyteToHexStr = StringUtil.byteToHexStr(buf);
+                // Fewer than six bytes means no whole frame, so the reading stays "0.000".
+                if (getbyteToHexStr.Length < 6)
+                {
+                    return ret;
+                }
+                string tmpWeightData = "0.000";
+                // Only the last whole six-byte frame is used; with 14 bytes cc is 2, the frame
+                // starts at index 6, and bytes 12 and 13 are ignored.
+                cc = getbyteToHexStr.Length / 6;
+                // Only a last frame starting with FF is parsed; otherwise another read is made,
+                // ret holds its result and this call returns null.
+                while (getbyteToHexStr[6 * (cc - 1)] != "FF")
+                {
+                    ret = ReceiveDataArray();
+                    return null;
+                }
+                string weighttwo = getbyteToHexStr[6 * (cc - 1) + 4];
+                string weighttho = getbyteToHexStr[6 * (cc - 1) + 3];
+                string weightonet = getbyteToHexStr[6 * (cc - 1) + 2];
+                // Hex pairs are always two digits, so Left and Right split byte 3 into its two
+                // digits around a decimal point.
+                string weightone = string.Format("{0}.{1}", StringUtil.Left(weighttho, 1), StringUtil.Right(weighttho, 1));
+                // The frame FF xx 56 34 12 xx gives "12" + "3.4" + "56" = "123.456".
+                tmpWeightData = string.Format("{0}{1}{2}", weighttwo, weightone, weightonet);
+
+                ret = Convert.ToDecimal(tmpWeightData).ToString();
+                return ret;
+            }
+            catch (Exception e)
+            {
+                StringUtil.WriteLog(e.ToString());
+                // Errors give null, which is distinct from the "0.000" of no data.
+                ret = null;
+                return ret;
+            }
+        }
+        //关闭串口
+        public static void CloseCom()
+        {
+            if (com.IsOpen)
+            {
+                // Dispose also closes the port.
+                com.Dispose();
+            }
+        }
+    }
+}
