@@ -84,94 +84,94 @@ namespace HelpLib.ExcelHelper
                 b_lstColorIsNotNull = true;
 
                 ICellStyle cellStyle = workbook.CreateCellStyle();
-                cellStyle.FillForegroundColor = HSSFColor.AQUA.index;
-                cellStyle.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle.FillForegroundColor = HSSFColor.Aqua.Index;
+                cellStyle.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle);
                 ICellStyle cellStyle2 = workbook.CreateCellStyle();
-                cellStyle2.FillForegroundColor = HSSFColor.MAROON.index;
-                cellStyle2.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle2.FillForegroundColor = HSSFColor.Maroon.Index;
+                cellStyle2.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle2);
 
 
                 ICellStyle cellStyle3 = workbook.CreateCellStyle();
-                cellStyle3.FillForegroundColor = HSSFColor.LIGHT_YELLOW.index;
-                cellStyle3.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle3.FillForegroundColor = HSSFColor.LightYellow.Index;
+                cellStyle3.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle3);
                 ICellStyle cellStyle4 = workbook.CreateCellStyle();
-                cellStyle4.FillForegroundColor = HSSFColor.BLUE_GREY.index;
-                cellStyle4.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle4.FillForegroundColor = HSSFColor.BlueGrey.Index;
+                cellStyle4.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle4);
 
                 ICellStyle cellStyle5 = workbook.CreateCellStyle();
-                cellStyle5.FillForegroundColor = HSSFColor.BRIGHT_GREEN.index;
-                cellStyle5.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle5.FillForegroundColor = HSSFColor.BrightGreen.Index;
+                cellStyle5.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle5);
                 ICellStyle cellStyle6 = workbook.CreateCellStyle();
-                cellStyle6.FillForegroundColor = HSSFColor.BROWN.index;
-                cellStyle6.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle6.FillForegroundColor = HSSFColor.Brown.Index;
+                cellStyle6.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle6);
 
                 ICellStyle cellStyle7 = workbook.CreateCellStyle();
-                cellStyle7.FillForegroundColor = HSSFColor.CORAL.index;
-                cellStyle7.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle7.FillForegroundColor = HSSFColor.Coral.Index;
+                cellStyle7.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle7);
                 ICellStyle cellStyle8 = workbook.CreateCellStyle();
-                cellStyle8.FillForegroundColor = HSSFColor.CORNFLOWER_BLUE.index;
-                cellStyle8.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle8.FillForegroundColor = HSSFColor.CornflowerBlue.Index;
+                cellStyle8.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle8);
 
                 ICellStyle cellStyle9 = workbook.CreateCellStyle();
-                cellStyle9.FillForegroundColor = HSSFColor.GOLD.index;
-                cellStyle9.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle9.FillForegroundColor = HSSFColor.Gold.Index;
+                cellStyle9.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle9);
                 ICellStyle cellStyle10 = workbook.CreateCellStyle();
-                cellStyle10.FillForegroundColor = HSSFColor.GREEN.index;
-                cellStyle10.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle10.FillForegroundColor = HSSFColor.Green.Index;
+                cellStyle10.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle10);
 
                 ICellStyle cellStyle11 = workbook.CreateCellStyle();
-                cellStyle11.FillForegroundColor = HSSFColor.INDIGO.index;
-                cellStyle11.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle11.FillForegroundColor = HSSFColor.Indigo.Index;
+                cellStyle11.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle11);
                 ICellStyle cellStyle12 = workbook.CreateCellStyle();
-                cellStyle12.FillForegroundColor = HSSFColor.LAVENDER.index;
-                cellStyle12.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle12.FillForegroundColor = HSSFColor.Lavender.Index;
+                cellStyle12.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle12);
 
                 ICellStyle cellStyle13 = workbook.CreateCellStyle();
-                cellStyle13.FillForegroundColor = HSSFColor.LEMON_CHIFFON.index;
-                cellStyle13.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle13.FillForegroundColor = HSSFColor.LemonChiffon.Index;
+                cellStyle13.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle13);
                 ICellStyle cellStyle14 = workbook.CreateCellStyle();
-                cellStyle14.FillForegroundColor = HSSFColor.LIGHT_BLUE.index;
-                cellStyle14.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle14.FillForegroundColor = HSSFColor.LightBlue.Index;
+                cellStyle14.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle14);
 
                 ICellStyle cellStyle15 = workbook.CreateCellStyle();
-                cellStyle15.FillForegroundColor = HSSFColor.LIGHT_GREEN.index;
-                cellStyle15.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle15.FillForegroundColor = HSSFColor.LightGreen.Index;
+                cellStyle15.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle15);
                 ICellStyle cellStyle16 = workbook.CreateCellStyle();
-                cellStyle16.FillForegroundColor = HSSFColor.LIGHT_ORANGE.index;
-                cellStyle16.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle16.FillForegroundColor = HSSFColor.LightOrange.Index;
+                cellStyle16.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle16);
 
                 ICellStyle cellStyle17 = workbook.CreateCellStyle();
-                cellStyle17.FillForegroundColor = HSSFColor.LIGHT_TURQUOISE.index;
-                cellStyle17.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle17.FillForegroundColor = HSSFColor.LightTurquoise.Index;
+                cellStyle17.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle17);
                 ICellStyle cellStyle18 = workbook.CreateCellStyle();
-                cellStyle18.FillForegroundColor = HSSFColor.ORANGE.index;
-                cellStyle18.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle18.FillForegroundColor = HSSFColor.Orange.Index;
+                cellStyle18.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle18);
 
                 ICellStyle cellStyle19 = workbook.CreateCellStyle();
-                cellStyle19.FillForegroundColor = HSSFColor.RED.index;
-                cellStyle19.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle19.FillForegroundColor = HSSFColor.Red.Index;
+                cellStyle19.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle19);
                 ICellStyle cellStyle20 = workbook.CreateCellStyle();
-                cellStyle20.FillForegroundColor = HSSFColor.PINK.index;
-                cellStyle20.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle20.FillForegroundColor = HSSFColor.Pink.Index;
+                cellStyle20.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle20);
             }
 
@@ -346,94 +346,94 @@ namespace HelpLib.ExcelHelper
                             b_lstColorIsNotNull = true;
 
                             ICellStyle cellStyle = workbook.CreateCellStyle();
-                            cellStyle.FillForegroundColor = HSSFColor.AQUA.index;
-                            cellStyle.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle.FillForegroundColor = HSSFColor.Aqua.Index;
+                            cellStyle.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle);
                             ICellStyle cellStyle2 = workbook.CreateCellStyle();
-                            cellStyle2.FillForegroundColor = HSSFColor.MAROON.index;
-                            cellStyle2.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle2.FillForegroundColor = HSSFColor.Maroon.Index;
+                            cellStyle2.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle2);
 
 
                             ICellStyle cellStyle3 = workbook.CreateCellStyle();
-                            cellStyle3.FillForegroundColor = HSSFColor.LIGHT_YELLOW.index;
-                            cellStyle3.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle3.FillForegroundColor = HSSFColor.LightYellow.Index;
+                            cellStyle3.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle3);
                             ICellStyle cellStyle4 = workbook.CreateCellStyle();
-                            cellStyle4.FillForegroundColor = HSSFColor.BLUE_GREY.index;
-                            cellStyle4.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle4.FillForegroundColor = HSSFColor.BlueGrey.Index;
+                            cellStyle4.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle4);
 
                             ICellStyle cellStyle5 = workbook.CreateCellStyle();
-                            cellStyle5.FillForegroundColor = HSSFColor.BRIGHT_GREEN.index;
-                            cellStyle5.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle5.FillForegroundColor = HSSFColor.BrightGreen.Index;
+                            cellStyle5.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle5);
                             ICellStyle cellStyle6 = workbook.CreateCellStyle();
-                            cellStyle6.FillForegroundColor = HSSFColor.BROWN.index;
-                            cellStyle6.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle6.FillForegroundColor = HSSFColor.Brown.Index;
+                            cellStyle6.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle6);
 
                             ICellStyle cellStyle7 = workbook.CreateCellStyle();
-                            cellStyle7.FillForegroundColor = HSSFColor.CORAL.index;
-                            cellStyle7.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle7.FillForegroundColor = HSSFColor.Coral.Index;
+                            cellStyle7.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle7);
                             ICellStyle cellStyle8 = workbook.CreateCellStyle();
-                            cellStyle8.FillForegroundColor = HSSFColor.CORNFLOWER_BLUE.index;
-                            cellStyle8.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle8.FillForegroundColor = HSSFColor.CornflowerBlue.Index;
+                            cellStyle8.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle8);
 
                             ICellStyle cellStyle9 = workbook.CreateCellStyle();
-                            cellStyle9.FillForegroundColor = HSSFColor.GOLD.index;
-                            cellStyle9.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle9.FillForegroundColor = HSSFColor.Gold.Index;
+                            cellStyle9.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle9);
                             ICellStyle cellStyle10 = workbook.CreateCellStyle();
-                            cellStyle10.FillForegroundColor = HSSFColor.GREEN.index;
-                            cellStyle10.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle10.FillForegroundColor = HSSFColor.Green.Index;
+                            cellStyle10.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle10);
 
                             ICellStyle cellStyle11 = workbook.CreateCellStyle();
-                            cellStyle11.FillForegroundColor = HSSFColor.INDIGO.index;
-                            cellStyle11.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle11.FillForegroundColor = HSSFColor.Indigo.Index;
+                            cellStyle11.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle11);
                             ICellStyle cellStyle12 = workbook.CreateCellStyle();
-                            cellStyle12.FillForegroundColor = HSSFColor.LAVENDER.index;
-                            cellStyle12.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle12.FillForegroundColor = HSSFColor.Lavender.Index;
+                            cellStyle12.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle12);
 
                             ICellStyle cellStyle13 = workbook.CreateCellStyle();
-                            cellStyle13.FillForegroundColor = HSSFColor.LEMON_CHIFFON.index;
-                            cellStyle13.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle13.FillForegroundColor = HSSFColor.LemonChiffon.Index;
+                            cellStyle13.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle13);
                             ICellStyle cellStyle14 = workbook.CreateCellStyle();
-                            cellStyle14.FillForegroundColor = HSSFColor.LIGHT_BLUE.index;
-                            cellStyle14.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle14.FillForegroundColor = HSSFColor.LightBlue.Index;
+                            cellStyle14.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle14);
 
                             ICellStyle cellStyle15 = workbook.CreateCellStyle();
-                            cellStyle15.FillForegroundColor = HSSFColor.LIGHT_GREEN.index;
-                            cellStyle15.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle15.FillForegroundColor = HSSFColor.LightGreen.Index;
+                            cellStyle15.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle15);
                             ICellStyle cellStyle16 = workbook.CreateCellStyle();
-                            cellStyle16.FillForegroundColor = HSSFColor.LIGHT_ORANGE.index;
-                            cellStyle16.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle16.FillForegroundColor = HSSFColor.LightOrange.Index;
+                            cellStyle16.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle16);
 
                             ICellStyle cellStyle17 = workbook.CreateCellStyle();
-                            cellStyle17.FillForegroundColor = HSSFColor.LIGHT_TURQUOISE.index;
-                            cellStyle17.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle17.FillForegroundColor = HSSFColor.LightTurquoise.Index;
+                            cellStyle17.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle17);
                             ICellStyle cellStyle18 = workbook.CreateCellStyle();
-                            cellStyle18.FillForegroundColor = HSSFColor.ORANGE.index;
-                            cellStyle18.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle18.FillForegroundColor = HSSFColor.Orange.Index;
+                            cellStyle18.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle18);
 
                             ICellStyle cellStyle19 = workbook.CreateCellStyle();
-                            cellStyle19.FillForegroundColor = HSSFColor.RED.index;
-                            cellStyle19.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle19.FillForegroundColor = HSSFColor.Red.Index;
+                            cellStyle19.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle19);
                             ICellStyle cellStyle20 = workbook.CreateCellStyle();
-                            cellStyle20.FillForegroundColor = HSSFColor.PINK.index;
-                            cellStyle20.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle20.FillForegroundColor = HSSFColor.Pink.Index;
+                            cellStyle20.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle20);
                         }
                     }
@@ -1483,94 +1483,94 @@ namespace HelpLib.ExcelHelper
                                 b_lstColorIsNotNull = true;
 
                                 ICellStyle cellStyle = workbook.CreateCellStyle();
-                                cellStyle.FillForegroundColor = HSSFColor.AQUA.index;
-                                cellStyle.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle.FillForegroundColor = HSSFColor.Aqua.Index;
+                                cellStyle.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle);
                                 ICellStyle cellStyle2 = workbook.CreateCellStyle();
-                                cellStyle2.FillForegroundColor = HSSFColor.MAROON.index;
-                                cellStyle2.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle2.FillForegroundColor = HSSFColor.Maroon.Index;
+                                cellStyle2.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle2);
 
 
                                 ICellStyle cellStyle3 = workbook.CreateCellStyle();
-                                cellStyle3.FillForegroundColor = HSSFColor.LIGHT_YELLOW.index;
-                                cellStyle3.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle3.FillForegroundColor = HSSFColor.LightYellow.Index;
+                                cellStyle3.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle3);
                                 ICellStyle cellStyle4 = workbook.CreateCellStyle();
-                                cellStyle4.FillForegroundColor = HSSFColor.BLUE_GREY.index;
-                                cellStyle4.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle4.FillForegroundColor = HSSFColor.BlueGrey.Index;
+                                cellStyle4.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle4);
 
                                 ICellStyle cellStyle5 = workbook.CreateCellStyle();
-                                cellStyle5.FillForegroundColor = HSSFColor.BRIGHT_GREEN.index;
-                                cellStyle5.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle5.FillForegroundColor = HSSFColor.BrightGreen.Index;
+                                cellStyle5.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle5);
                                 ICellStyle cellStyle6 = workbook.CreateCellStyle();
-                                cellStyle6.FillForegroundColor = HSSFColor.BROWN.index;
-                                cellStyle6.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle6.FillForegroundColor = HSSFColor.Brown.Index;
+                                cellStyle6.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle6);
 
                                 ICellStyle cellStyle7 = workbook.CreateCellStyle();
-                                cellStyle7.FillForegroundColor = HSSFColor.CORAL.index;
-                                cellStyle7.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle7.FillForegroundColor = HSSFColor.Coral.Index;
+                                cellStyle7.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle7);
                                 ICellStyle cellStyle8 = workbook.CreateCellStyle();
-                                cellStyle8.FillForegroundColor = HSSFColor.CORNFLOWER_BLUE.index;
-                                cellStyle8.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle8.FillForegroundColor = HSSFColor.CornflowerBlue.Index;
+                                cellStyle8.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle8);
 
                                 ICellStyle cellStyle9 = workbook.CreateCellStyle();
-                                cellStyle9.FillForegroundColor = HSSFColor.GOLD.index;
-                                cellStyle9.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle9.FillForegroundColor = HSSFColor.Gold.Index;
+                                cellStyle9.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle9);
                                 ICellStyle cellStyle10 = workbook.CreateCellStyle();
-                                cellStyle10.FillForegroundColor = HSSFColor.GREEN.index;
-                                cellStyle10.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle10.FillForegroundColor = HSSFColor.Green.Index;
+                                cellStyle10.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle10);
 
                                 ICellStyle cellStyle11 = workbook.CreateCellStyle();
-                                cellStyle11.FillForegroundColor = HSSFColor.INDIGO.index;
-                                cellStyle11.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle11.FillForegroundColor = HSSFColor.Indigo.Index;
+                                cellStyle11.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle11);
                                 ICellStyle cellStyle12 = workbook.CreateCellStyle();
-                                cellStyle12.FillForegroundColor = HSSFColor.LAVENDER.index;
-                                cellStyle12.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle12.FillForegroundColor = HSSFColor.Lavender.Index;
+                                cellStyle12.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle12);
 
                                 ICellStyle cellStyle13 = workbook.CreateCellStyle();
-                                cellStyle13.FillForegroundColor = HSSFColor.LEMON_CHIFFON.index;
-                                cellStyle13.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle13.FillForegroundColor = HSSFColor.LemonChiffon.Index;
+                                cellStyle13.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle13);
                                 ICellStyle cellStyle14 = workbook.CreateCellStyle();
-                                cellStyle14.FillForegroundColor = HSSFColor.LIGHT_BLUE.index;
-                                cellStyle14.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle14.FillForegroundColor = HSSFColor.LightBlue.Index;
+                                cellStyle14.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle14);
 
                                 ICellStyle cellStyle15 = workbook.CreateCellStyle();
-                                cellStyle15.FillForegroundColor = HSSFColor.LIGHT_GREEN.index;
-                                cellStyle15.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle15.FillForegroundColor = HSSFColor.LightGreen.Index;
+                                cellStyle15.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle15);
                                 ICellStyle cellStyle16 = workbook.CreateCellStyle();
-                                cellStyle16.FillForegroundColor = HSSFColor.LIGHT_ORANGE.index;
-                                cellStyle16.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle16.FillForegroundColor = HSSFColor.LightOrange.Index;
+                                cellStyle16.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle16);
 
                                 ICellStyle cellStyle17 = workbook.CreateCellStyle();
-                                cellStyle17.FillForegroundColor = HSSFColor.LIGHT_TURQUOISE.index;
-                                cellStyle17.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle17.FillForegroundColor = HSSFColor.LightTurquoise.Index;
+                                cellStyle17.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle17);
                                 ICellStyle cellStyle18 = workbook.CreateCellStyle();
-                                cellStyle18.FillForegroundColor = HSSFColor.ORANGE.index;
-                                cellStyle18.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle18.FillForegroundColor = HSSFColor.Orange.Index;
+                                cellStyle18.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle18);
 
                                 ICellStyle cellStyle19 = workbook.CreateCellStyle();
-                                cellStyle19.FillForegroundColor = HSSFColor.RED.index;
-                                cellStyle19.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle19.FillForegroundColor = HSSFColor.Red.Index;
+                                cellStyle19.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle19);
                                 ICellStyle cellStyle20 = workbook.CreateCellStyle();
-                                cellStyle20.FillForegroundColor = HSSFColor.PINK.index;
-                                cellStyle20.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                                cellStyle20.FillForegroundColor = HSSFColor.Pink.Index;
+                                cellStyle20.FillPattern = FillPattern.SolidForeground;
                                 lstColor_Cell.Add(cellStyle20);
                             }
                         }
@@ -1713,94 +1713,94 @@ namespace HelpLib.ExcelHelper
                 b_lstColorIsNotNull = true;
 
                 ICellStyle cellStyle = workbook.CreateCellStyle();
-                cellStyle.FillForegroundColor = HSSFColor.AQUA.index;
-                cellStyle.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle.FillForegroundColor = HSSFColor.Aqua.Index;
+                cellStyle.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle);
                 ICellStyle cellStyle2 = workbook.CreateCellStyle();
-                cellStyle2.FillForegroundColor = HSSFColor.MAROON.index;
-                cellStyle2.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle2.FillForegroundColor = HSSFColor.Maroon.Index;
+                cellStyle2.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle2);
 
 
                 ICellStyle cellStyle3 = workbook.CreateCellStyle();
-                cellStyle3.FillForegroundColor = HSSFColor.LIGHT_YELLOW.index;
-                cellStyle3.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle3.FillForegroundColor = HSSFColor.LightYellow.Index;
+                cellStyle3.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle3);
                 ICellStyle cellStyle4 = workbook.CreateCellStyle();
-                cellStyle4.FillForegroundColor = HSSFColor.BLUE_GREY.index;
-                cellStyle4.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle4.FillForegroundColor = HSSFColor.BlueGrey.Index;
+                cellStyle4.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle4);
 
                 ICellStyle cellStyle5 = workbook.CreateCellStyle();
-                cellStyle5.FillForegroundColor = HSSFColor.BRIGHT_GREEN.index;
-                cellStyle5.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle5.FillForegroundColor = HSSFColor.BrightGreen.Index;
+                cellStyle5.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle5);
                 ICellStyle cellStyle6 = workbook.CreateCellStyle();
-                cellStyle6.FillForegroundColor = HSSFColor.BROWN.index;
-                cellStyle6.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle6.FillForegroundColor = HSSFColor.Brown.Index;
+                cellStyle6.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle6);
 
                 ICellStyle cellStyle7 = workbook.CreateCellStyle();
-                cellStyle7.FillForegroundColor = HSSFColor.CORAL.index;
-                cellStyle7.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle7.FillForegroundColor = HSSFColor.Coral.Index;
+                cellStyle7.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle7);
                 ICellStyle cellStyle8 = workbook.CreateCellStyle();
-                cellStyle8.FillForegroundColor = HSSFColor.CORNFLOWER_BLUE.index;
-                cellStyle8.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle8.FillForegroundColor = HSSFColor.CornflowerBlue.Index;
+                cellStyle8.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle8);
 
                 ICellStyle cellStyle9 = workbook.CreateCellStyle();
-                cellStyle9.FillForegroundColor = HSSFColor.GOLD.index;
-                cellStyle9.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle9.FillForegroundColor = HSSFColor.Gold.Index;
+                cellStyle9.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle9);
                 ICellStyle cellStyle10 = workbook.CreateCellStyle();
-                cellStyle10.FillForegroundColor = HSSFColor.GREEN.index;
-                cellStyle10.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle10.FillForegroundColor = HSSFColor.Green.Index;
+                cellStyle10.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle10);
 
                 ICellStyle cellStyle11 = workbook.CreateCellStyle();
-                cellStyle11.FillForegroundColor = HSSFColor.INDIGO.index;
-                cellStyle11.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle11.FillForegroundColor = HSSFColor.Indigo.Index;
+                cellStyle11.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle11);
                 ICellStyle cellStyle12 = workbook.CreateCellStyle();
-                cellStyle12.FillForegroundColor = HSSFColor.LAVENDER.index;
-                cellStyle12.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle12.FillForegroundColor = HSSFColor.Lavender.Index;
+                cellStyle12.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle12);
 
                 ICellStyle cellStyle13 = workbook.CreateCellStyle();
-                cellStyle13.FillForegroundColor = HSSFColor.LEMON_CHIFFON.index;
-                cellStyle13.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle13.FillForegroundColor = HSSFColor.LemonChiffon.Index;
+                cellStyle13.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle13);
                 ICellStyle cellStyle14 = workbook.CreateCellStyle();
-                cellStyle14.FillForegroundColor = HSSFColor.LIGHT_BLUE.index;
-                cellStyle14.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle14.FillForegroundColor = HSSFColor.LightBlue.Index;
+                cellStyle14.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle14);
 
                 ICellStyle cellStyle15 = workbook.CreateCellStyle();
-                cellStyle15.FillForegroundColor = HSSFColor.LIGHT_GREEN.index;
-                cellStyle15.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle15.FillForegroundColor = HSSFColor.LightGreen.Index;
+                cellStyle15.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle15);
                 ICellStyle cellStyle16 = workbook.CreateCellStyle();
-                cellStyle16.FillForegroundColor = HSSFColor.LIGHT_ORANGE.index;
-                cellStyle16.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle16.FillForegroundColor = HSSFColor.LightOrange.Index;
+                cellStyle16.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle16);
 
                 ICellStyle cellStyle17 = workbook.CreateCellStyle();
-                cellStyle17.FillForegroundColor = HSSFColor.LIGHT_TURQUOISE.index;
-                cellStyle17.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle17.FillForegroundColor = HSSFColor.LightTurquoise.Index;
+                cellStyle17.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle17);
                 ICellStyle cellStyle18 = workbook.CreateCellStyle();
-                cellStyle18.FillForegroundColor = HSSFColor.ORANGE.index;
-                cellStyle18.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle18.FillForegroundColor = HSSFColor.Orange.Index;
+                cellStyle18.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle18);
 
                 ICellStyle cellStyle19 = workbook.CreateCellStyle();
-                cellStyle19.FillForegroundColor = HSSFColor.RED.index;
-                cellStyle19.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle19.FillForegroundColor = HSSFColor.Red.Index;
+                cellStyle19.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle19);
                 ICellStyle cellStyle20 = workbook.CreateCellStyle();
-                cellStyle20.FillForegroundColor = HSSFColor.PINK.index;
-                cellStyle20.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                cellStyle20.FillForegroundColor = HSSFColor.Pink.Index;
+                cellStyle20.FillPattern = FillPattern.SolidForeground;
                 lstColor.Add(cellStyle20);
             }
 
@@ -2097,94 +2097,94 @@ namespace HelpLib.ExcelHelper
                             b_lstColorIsNotNull = true;
 
                             ICellStyle cellStyle = workbook.CreateCellStyle();
-                            cellStyle.FillForegroundColor = HSSFColor.AQUA.index;
-                            cellStyle.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle.FillForegroundColor = HSSFColor.Aqua.Index;
+                            cellStyle.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle);
                             ICellStyle cellStyle2 = workbook.CreateCellStyle();
-                            cellStyle2.FillForegroundColor = HSSFColor.MAROON.index;
-                            cellStyle2.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle2.FillForegroundColor = HSSFColor.Maroon.Index;
+                            cellStyle2.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle2);
 
 
                             ICellStyle cellStyle3 = workbook.CreateCellStyle();
-                            cellStyle3.FillForegroundColor = HSSFColor.LIGHT_YELLOW.index;
-                            cellStyle3.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle3.FillForegroundColor = HSSFColor.LightYellow.Index;
+                            cellStyle3.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle3);
                             ICellStyle cellStyle4 = workbook.CreateCellStyle();
-                            cellStyle4.FillForegroundColor = HSSFColor.BLUE_GREY.index;
-                            cellStyle4.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle4.FillForegroundColor = HSSFColor.BlueGrey.Index;
+                            cellStyle4.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle4);
 
                             ICellStyle cellStyle5 = workbook.CreateCellStyle();
-                            cellStyle5.FillForegroundColor = HSSFColor.BRIGHT_GREEN.index;
-                            cellStyle5.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle5.FillForegroundColor = HSSFColor.BrightGreen.Index;
+                            cellStyle5.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle5);
                             ICellStyle cellStyle6 = workbook.CreateCellStyle();
-                            cellStyle6.FillForegroundColor = HSSFColor.BROWN.index;
-                            cellStyle6.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle6.FillForegroundColor = HSSFColor.Brown.Index;
+                            cellStyle6.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle6);
 
                             ICellStyle cellStyle7 = workbook.CreateCellStyle();
-                            cellStyle7.FillForegroundColor = HSSFColor.CORAL.index;
-                            cellStyle7.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle7.FillForegroundColor = HSSFColor.Coral.Index;
+                            cellStyle7.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle7);
                             ICellStyle cellStyle8 = workbook.CreateCellStyle();
-                            cellStyle8.FillForegroundColor = HSSFColor.CORNFLOWER_BLUE.index;
-                            cellStyle8.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle8.FillForegroundColor = HSSFColor.CornflowerBlue.Index;
+                            cellStyle8.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle8);
 
                             ICellStyle cellStyle9 = workbook.CreateCellStyle();
-                            cellStyle9.FillForegroundColor = HSSFColor.GOLD.index;
-                            cellStyle9.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle9.FillForegroundColor = HSSFColor.Gold.Index;
+                            cellStyle9.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle9);
                             ICellStyle cellStyle10 = workbook.CreateCellStyle();
-                            cellStyle10.FillForegroundColor = HSSFColor.GREEN.index;
-                            cellStyle10.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle10.FillForegroundColor = HSSFColor.Green.Index;
+                            cellStyle10.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle10);
 
                             ICellStyle cellStyle11 = workbook.CreateCellStyle();
-                            cellStyle11.FillForegroundColor = HSSFColor.INDIGO.index;
-                            cellStyle11.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle11.FillForegroundColor = HSSFColor.Indigo.Index;
+                            cellStyle11.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle11);
                             ICellStyle cellStyle12 = workbook.CreateCellStyle();
-                            cellStyle12.FillForegroundColor = HSSFColor.LAVENDER.index;
-                            cellStyle12.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle12.FillForegroundColor = HSSFColor.Lavender.Index;
+                            cellStyle12.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle12);
 
                             ICellStyle cellStyle13 = workbook.CreateCellStyle();
-                            cellStyle13.FillForegroundColor = HSSFColor.LEMON_CHIFFON.index;
-                            cellStyle13.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle13.FillForegroundColor = HSSFColor.LemonChiffon.Index;
+                            cellStyle13.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle13);
                             ICellStyle cellStyle14 = workbook.CreateCellStyle();
-                            cellStyle14.FillForegroundColor = HSSFColor.LIGHT_BLUE.index;
-                            cellStyle14.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle14.FillForegroundColor = HSSFColor.LightBlue.Index;
+                            cellStyle14.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle14);
 
                             ICellStyle cellStyle15 = workbook.CreateCellStyle();
-                            cellStyle15.FillForegroundColor = HSSFColor.LIGHT_GREEN.index;
-                            cellStyle15.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle15.FillForegroundColor = HSSFColor.LightGreen.Index;
+                            cellStyle15.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle15);
                             ICellStyle cellStyle16 = workbook.CreateCellStyle();
-                            cellStyle16.FillForegroundColor = HSSFColor.LIGHT_ORANGE.index;
-                            cellStyle16.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle16.FillForegroundColor = HSSFColor.LightOrange.Index;
+                            cellStyle16.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle16);
 
                             ICellStyle cellStyle17 = workbook.CreateCellStyle();
-                            cellStyle17.FillForegroundColor = HSSFColor.LIGHT_TURQUOISE.index;
-                            cellStyle17.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle17.FillForegroundColor = HSSFColor.LightTurquoise.Index;
+                            cellStyle17.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle17);
                             ICellStyle cellStyle18 = workbook.CreateCellStyle();
-                            cellStyle18.FillForegroundColor = HSSFColor.ORANGE.index;
-                            cellStyle18.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle18.FillForegroundColor = HSSFColor.Orange.Index;
+                            cellStyle18.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle18);
 
                             ICellStyle cellStyle19 = workbook.CreateCellStyle();
-                            cellStyle19.FillForegroundColor = HSSFColor.RED.index;
-                            cellStyle19.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle19.FillForegroundColor = HSSFColor.Red.Index;
+                            cellStyle19.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle19);
                             ICellStyle cellStyle20 = workbook.CreateCellStyle();
-                            cellStyle20.FillForegroundColor = HSSFColor.PINK.index;
-                            cellStyle20.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                            cellStyle20.FillForegroundColor = HSSFColor.Pink.Index;
+                            cellStyle20.FillPattern = FillPattern.SolidForeground;
                             lstColor_Cell.Add(cellStyle20);
                         }
                     }
