@@ -122,5 +122,43 @@ namespace SpeciesTesting.Tests
             Assert.Equal("3", data.Rows[0]["QTY"]);
             Assert.Equal(string.Empty, data.Rows[1]["DAY"]);
         }
+
+        [Fact]
+        public void ExcelToDataTableDaily_puts_values_under_their_headers_and_splits_the_date()
+        {
+            string path = Sheet(".xlsx", new object[] { "ID", "STATION", "C_DATETIME", "WIN_S-2", "WIN_S", "YEAR", "MON", "DAY" },
+                new object[] { 1.0, "S01", "2026/12/14 10:00", 3.5, 7.2 },
+                new object[] { 2.0, "S02", "2026/1/5 08:00", 1.5, 2.5, 2026.0, 1.0, 5.0 });
+
+            DataTable data = Read(path, h => h.ExcelToDataTableDaily(true, 9999));
+
+            Assert.False(data.Columns.Contains("C_DATETIME"));
+            Assert.Equal(2, data.Rows.Count);
+            DataRow row = data.Rows[0];
+            Assert.Equal(new object[] { "S01", "3.5", "7.2", "2026", "12", "14" },
+                new[] { row["STATION"], row["WIN_S_2MI_AVG"], row["WIN_S_MAX"], row["YEAR"], row["MON"], row["DAY"] });
+            Assert.Equal("S02", data.Rows[1]["STATION"]);
+
+            string withoutDate = Sheet(".xlsx", new object[] { "ID", "STATION", "C_DATETIME" }, new object[] { 1.0, "S01", "2026/12/14 10:00" });
+            Assert.Null(Read(withoutDate, h => h.ExcelToDataTableDaily(true, 9999)));
+        }
+
+        [Fact]
+        public void ExcelToDataTable_with_columns_fills_exactly_those_columns()
+        {
+            string path = Sheet(".xlsx", new object[] { "NAME", "QTY" }, new object[] { "x", 2.0 }, new object[] { "y", null });
+            DataTable columns = new DataTable();
+            columns.Columns.Add("NAME", typeof(string));
+            columns.Columns.Add("QTY", typeof(int));
+
+            DataTable data = Read(path, h => h.ExcelToDataTable(true, columns.Columns));
+
+            Assert.Equal(2, data.Columns.Count);
+            Assert.Equal(typeof(int), data.Columns["QTY"].DataType);
+            Assert.Equal(2, data.Rows.Count);
+            Assert.Equal("x", data.Rows[0]["NAME"]);
+            Assert.Equal(2, data.Rows[0]["QTY"]);
+            Assert.Equal(DBNull.Value, data.Rows[1]["QTY"]);
+        }
     }
 }

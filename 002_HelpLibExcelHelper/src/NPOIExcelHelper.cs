@@ -1036,10 +1036,10 @@ namespace HelpLib.ExcelHelper
                                     }
                                     else
                                     {
-                                        dataRow[j] = row.GetCell(j).ToString();
+                                        dataRow[j - 1] = row.GetCell(j).ToString();
                                     }
                                 }
-                                else
+                                else if (dataRow.IsNull(j - 1))
                                 {
                                     dataRow[j - 1] = string.Empty;
                                 }
@@ -1050,7 +1050,7 @@ namespace HelpLib.ExcelHelper
                 }
 
                 // C_DATETIME is removed only after every row is filled. Removing it earlier would
-                // shift the column indexes that dataRow[j] relies on above.
+                // shift the column indexes that dataRow[j - 1] relies on above.
                 if (data.Columns.Contains("C_DATETIME"))
                 {
                     data.Columns.Remove("C_DATETIME");
@@ -1345,19 +1345,6 @@ namespace HelpLib.ExcelHelper
 
                     if (isFirstRowColumn)
                     {
-                        for (int i = firstRow.FirstCellNum; i < cellCount; ++i)
-                        {
-                            ICell cell = firstRow.GetCell(i);
-                            if (cell != null)
-                            {
-                                string cellValue = cell.StringCellValue;
-                                if (cellValue != null)
-                                {
-                                    DataColumn column = new DataColumn(cellValue);
-                                    data.Columns.Add(column);
-                                }
-                            }
-                        }
                         startRow = sheet.FirstRowNum + 1;
                     }
                     else
@@ -1379,9 +1366,8 @@ namespace HelpLib.ExcelHelper
                             {
                                 if (row.GetCell(j) != null)
                                 {
-                                    data.Columns.Add();
+                                    dataRow[j] = row.GetCell(j).ToString();
                                 }
-                                dataRow[j] = row.GetCell(j).ToString();
                             }
                             data.Rows.Add(dataRow);
                         }
