@@ -27,17 +27,25 @@ namespace SpeciesTesting.Utils
         public static void WriteInfoLog(string msg)
         {
             if (wirtelogflg == "0") { return; }
+            WriteLogFile("Info", msg);
+        }
+        /// <summary>
+        /// Writes one record to the day's log of the given kind, Info or Error; a failure to write
+        /// is swallowed.
+        /// </summary>
+        private static void WriteLogFile(string kind, string msg)
+        {
             try
             {
                 // Each day gets its own folder, and a single log file inside it.
-                string logDir = string.Format("C:\\SpeciesTestingData(DoNotDelete)\\Log\\Info\\{0}", DateTime.Now.ToString("yyyyMMdd"));
+                string logDir = string.Format("C:\\SpeciesTestingData(DoNotDelete)\\Log\\{1}\\{0}", DateTime.Now.ToString("yyyyMMdd"), kind);
                 //处理日志存放路径
                 if (!Directory.Exists(logDir))
                 {
                     Directory.CreateDirectory(logDir);
                 }
                 //处理日志文件名称
-                string logFileName = logDir + "\\" + "Info_" + DateTime.Now.ToString("yyyyMMdd") + ".log";
+                string logFileName = logDir + "\\" + kind + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log";
                 //如果文件不存在则新增，存在则直接使用
                 if (!File.Exists(logFileName))
                 {
@@ -59,6 +67,7 @@ namespace SpeciesTesting.Utils
         }
         public static void WriteLog(string msg)
         {
+            WriteLogFile("Error", msg);
         }
         /// <summary>
         /// 功能描述    ：    判断是否为数值
@@ -145,11 +154,11 @@ namespace SpeciesTesting.Utils
             {
                 return string.Empty;
             }
-            // A length equal to or above the string length returns an empty string, not the whole
-            // string; Right("34", 1) is "4" but Right("3", 1) is empty.
+            // A length equal to or above the string length returns the whole string, as Left does;
+            // Right("34", 1) is "4" and Right("3", 1) is "3".
             if (length >= param.Length)
             {
-                return string.Empty;
+                return param;
             }
             string result = param.Substring(param.Length - length, length);
             return result;
