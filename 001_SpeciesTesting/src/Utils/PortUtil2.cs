@@ -76,11 +76,11 @@ namespace SpeciesTesting.Utils
                 // starts at index 6, and bytes 12 and 13 are ignored.
                 cc = getbyteToHexStr.Length / 6;
                 // Only a last frame starting with FF is parsed; otherwise another read is made,
-                // ret holds its result and this call returns null.
+                // ret holds its result and this call returns it.
                 while (getbyteToHexStr[6 * (cc - 1)] != "FF")
                 {
                     ret = ReceiveDataArray();
-                    return null;
+                    return ret;
                 }
                 string weighttwo = getbyteToHexStr[6 * (cc - 1) + 4];
                 string weighttho = getbyteToHexStr[6 * (cc - 1) + 3];
