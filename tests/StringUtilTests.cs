@@ -57,15 +57,17 @@ namespace SpeciesTesting.Tests
             table.Columns.Add("NAME");
             table.Rows.Add(1, "first");
             table.Rows.Add(2, "second");
+            table.Rows.Add(3, "say \"hi\", then \"go\"");
 
             StringUtil.DataTableToCSV(table, file);
             DataTable read = StringUtil.CSVToDataTable(file, true);
 
             Assert.Equal(typeof(int), read.Columns["NO"].DataType);
             Assert.Equal("NAME", read.Columns[1].ColumnName);
-            Assert.Equal(2, read.Rows.Count);
+            Assert.Equal(3, read.Rows.Count);
             Assert.Equal(2, read.Rows[1]["NO"]);
             Assert.Equal("second", read.Rows[1]["NAME"]);
+            Assert.Equal("say \"hi\", then \"go\"", read.Rows[2]["NAME"]);
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace SpeciesTesting.Utils
                 return false;
             }
         }
-        public static string ReceiveDataArray()
+        public static string ReceiveDataArray(int retries = 3)
         {
             try
             {
@@ -76,10 +76,11 @@ namespace SpeciesTesting.Utils
                 // starts at index 6, and bytes 12 and 13 are ignored.
                 cc = getbyteToHexStr.Length / 6;
                 // Only a last frame starting with FF is parsed; otherwise another read is made,
-                // ret holds its result and this call returns it.
+                // up to retries times, ret holds its result and this call returns it. When no
+                // read gives such a frame, the result is null, as for an error.
                 while (getbyteToHexStr[6 * (cc - 1)] != "FF")
                 {
-                    ret = ReceiveDataArray();
+                    ret = retries > 0 ? ReceiveDataArray(retries - 1) : null;
                     return ret;
                 }
                 string weighttwo = getbyteToHexStr[6 * (cc - 1) + 4];

@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Net;
 using System.Net.NetworkInformation;
 
@@ -97,8 +98,8 @@ namespace SpeciesTesting.Utils
             {
                 listPorts.Add(i);
             }
-            // When fewer than four ports are found, the detected names are replaced by COM1 to
-            // COM50, so a detected port above COM50 is not listed.
+            // When fewer than four ports are found, COM1 to COM50 are listed, followed by any
+            // detected name not among them, such as COM51.
             if (listPorts.Count < 4)
             {
                 listPorts = new ObservableCollection<string>();
@@ -106,6 +107,13 @@ namespace SpeciesTesting.Utils
                 for (i = 1; i <= 50; i++)
                 {
                     listPorts.Add(string.Format("COM{0}", i));
+                }
+                foreach (string port in _PortNames)
+                {
+                    if (!listPorts.Contains(port))
+                    {
+                        listPorts.Add(port);
+                    }
                 }
             }
             return listPorts;
@@ -208,7 +216,7 @@ namespace SpeciesTesting.Utils
             {
                 for (int i = 0; i < dt.Columns.Count; i++)
                 {
-                    data += "\"" + dt.Columns[i].ColumnName.ToString() + "\"";
+                    data += "\"" + dt.Columns[i].ColumnName.ToString().Replace("\"", "\"\"") + "\"";
                     if (i < dt.Columns.Count - 1)
                     {
                         data += ",";
@@ -224,7 +232,8 @@ namespace SpeciesTesting.Utils
                 for (int j = 0; j < dt.Columns.Count; j++)
                 {
                     // Every field is wrapped in quotes; DBNull is written as "".
-                    data += "\"" + dt.Rows[i][j].ToString() + "\"";
+                    // A quote inside a field is doubled.
+                    data += "\"" + dt.Rows[i][j].ToString().Replace("\"", "\"\"") + "\"";
                     if (j < dt.Columns.Count - 1)
                     {
                         data += ",";
@@ -243,8 +252,8 @@ namespace SpeciesTesting.Utils
         public static DataTable CSVToDataTable(string fileName, bool hasformat = false)
         {
             DataTable dt = new DataTable();
-            FileStream fs = new FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-            StreamReader sr = new StreamReader(fs, System.Text.Encoding.Default);
+            using FileStream fs = new FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            using StreamReader sr = new StreamReader(fs, System.Text.Encoding.Default);
             //记录每次读取的一行记录
             string strLine = "";
             string[] aryLine;
@@ -252,9 +261,9 @@ namespace SpeciesTesting.Utils
             bool IsFirst = true;
             while ((strLine = sr.ReadLine()) != null)
             {
-                // Fields are split on every comma regardless of quotes, so a value containing a
-                // comma spreads over more than one column.
-                aryLine = strLine.Split(',');
+                // With hasformat, fields are split on the commas outside quotes, so a quoted
+                // value keeps its commas; otherwise on every comma.
+                aryLine = hasformat ? Regex.Split(strLine, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)") : strLine.Split(',');
                 if (IsFirst == true)
                 {
                     IsFirst = false;
@@ -269,7 +278,8 @@ namespace SpeciesTesting.Utils
                         {
                             // Files written by DataTableToCSV quote every field, so hasformat must
                             // be true for "NO" to be matched.
-                            tmpAryLine = aryLine[i].TrimStart('"').TrimEnd('"');
+                            // One enclosing quote is taken off each end and doubled quotes become one.
+                            tmpAryLine = Regex.Replace(aryLine[i], "^\"|\"$", "").Replace("\"\"", "\"");
                         }
                         else
                         {
@@ -307,7 +317,7 @@ namespace SpeciesTesting.Utils
                     {
                         if (hasformat)
                         {
-                            dr[j] = aryLine[j].TrimStart('\"').TrimEnd('"');
+                            dr[j] = Regex.Replace(aryLine[j], "^\"|\"$", "").Replace("\"\"", "\"");
                         }
                         else
                         {
@@ -376,8 +386,8 @@ namespace SpeciesTesting.Utils
                 HttpWebRequest httpWebRequest = WebRequest.Create(url + "?" + DateTime.Now.ToString("yyyyMMddHHmmssfff")) as HttpWebRequest;
                 // An empty WebProxy sends the request direct instead of through the system proxy.
                 httpWebRequest.Proxy = new WebProxy();
-                HttpWebResponse fileResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-                Stream fileStream = fileResponse.GetResponseStream();
+                using HttpWebResponse fileResponse = httpWebRequest.GetResponse() as HttpWebResponse;
+                using Stream fileStream = fileResponse.GetResponseStream();
                 if (!Directory.Exists(path))
                 {
                     Directory.CreateDirectory(path);
@@ -390,7 +400,7 @@ namespace SpeciesTesting.Utils
                         File.Delete(path + "\\" + Path.GetFileName(url));
                     }
                 }
-                Stream fsLocal = new FileStream(path + "\\" + Path.GetFileName(url), FileMode.Create);
+                using Stream fsLocal = new FileStream(path + "\\" + Path.GetFileName(url), FileMode.Create);
                 //定义缓冲区byte数组，存储读取到的文件文件片段
                 byte[] buffer = new byte[1024];
                 int n = fileStream.Read(buffer, 0, buffer.Length);
