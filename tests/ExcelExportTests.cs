@@ -84,6 +84,52 @@ namespace SpeciesTesting.Tests
             Assert.NotEqual(HSSFColor.Aqua.Index, sheet.GetRow(1).GetCell(2).CellStyle.FillForegroundColor);
         }
 
+        [Theory]
+        [InlineData("DataTableToExcel")]
+        [InlineData("DataTablesToExcel")]
+        [InlineData("DataTablesToExcelSplitDesignDetail")]
+        [InlineData("DataTableToExcelPZSYQY")]
+        [InlineData("DataTablesToExcelFormat")]
+        public void Blank_header_row_stays_and_a_colour_key_on_the_first_data_row_colours_it(string export)
+        {
+            string path = TempFile(".xlsx");
+            DataTable data = Table(new object[] { "a", "1", "7" }, new object[] { "b", "2", "8" });
+            Dictionary<int, string> colours = new Dictionary<int, string> { { 7, "2" } };
+            int rows;
+            using (NPOIExcelHelper helper = new NPOIExcelHelper(path))
+            {
+                List<bool> yes = new List<bool> { true };
+                switch (export)
+                {
+                    case "DataTableToExcel":
+                        rows = helper.DataTableToExcel(data, "S", true, true, colours);
+                        break;
+                    case "DataTablesToExcel":
+                        rows = helper.DataTablesToExcel(new List<DataTable> { data }, new List<string> { "S" }, yes, yes, new List<Dictionary<int, string>> { colours });
+                        break;
+                    case "DataTablesToExcelSplitDesignDetail":
+                        rows = helper.DataTablesToExcelSplitDesignDetail(new Dictionary<int, List<DataTable>> { { 0, new List<DataTable> { data } } },
+                            new Dictionary<int, List<string>> { { 0, new List<string> { "S" } } }, new Dictionary<int, List<bool>> { { 0, yes } },
+                            new Dictionary<int, List<bool>> { { 0, yes } }, new Dictionary<int, List<Dictionary<int, string>>> { { 0, new List<Dictionary<int, string>> { colours } } });
+                        break;
+                    case "DataTableToExcelPZSYQY":
+                        rows = helper.DataTableToExcelPZSYQY(data, "S", true, true, colours, numcol: 1);
+                        break;
+                    default:
+                        rows = helper.DataTablesToExcelFormat(new List<DataTable> { data }, new List<string> { "S" }, yes, yes, new List<DataTable> { ColumnTypes() }, new List<Dictionary<int, string>> { colours });
+                        break;
+                }
+            }
+
+            Assert.Equal(4, rows);
+            ISheet sheet = Open(path).GetSheet("S");
+            Assert.Equal(string.Empty, sheet.GetRow(1).GetCell(0).StringCellValue);
+            Assert.Equal("a", sheet.GetRow(2).GetCell(0).StringCellValue);
+            Assert.Equal("b", sheet.GetRow(3).GetCell(0).StringCellValue);
+            Assert.Equal(HSSFColor.Maroon.Index, sheet.GetRow(2).GetCell(2).CellStyle.FillForegroundColor);
+            Assert.NotEqual(HSSFColor.Maroon.Index, sheet.GetRow(1).GetCell(2).CellStyle.FillForegroundColor);
+        }
+
         [Fact]
         public void DataTablesToExcel_writes_one_sheet_per_table_and_refuses_unknown_extension()
         {
@@ -132,13 +178,17 @@ namespace SpeciesTesting.Tests
             string path = TempFile(".xlsx");
             using (NPOIExcelHelper helper = new NPOIExcelHelper(path))
             {
-                Assert.Equal(2, helper.DataTableToExcelPZSYQY(Table(new object[] { "12", "1.23456", "8" }), "S", true, numcol: 1));
+                Assert.Equal(3, helper.DataTableToExcelPZSYQY(Table(new object[] { "12", "1.23456", "8" }, new object[] { "13", "", null }), "S", true, numcol: 1));
             }
 
-            IRow row = Open(path).GetSheet("S").GetRow(1);
+            ISheet sheet = Open(path).GetSheet("S");
+            IRow row = sheet.GetRow(1);
             Assert.Equal(CellType.String, row.GetCell(0).CellType);
             Assert.Equal(1.2346, row.GetCell(1).NumericCellValue);
             Assert.Equal(8, row.GetCell(2).NumericCellValue);
+            // Empty values are written as empty text cells, as DataTableToExcelFormat does.
+            Assert.Equal(string.Empty, sheet.GetRow(2).GetCell(1).StringCellValue);
+            Assert.Equal(string.Empty, sheet.GetRow(2).GetCell(2).StringCellValue);
         }
 
         [Fact]

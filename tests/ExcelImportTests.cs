@@ -101,6 +101,9 @@ namespace SpeciesTesting.Tests
             Assert.Equal(2, data.Columns.Count);
             Assert.Equal("2026/12/14", data.Rows[0]["DAY"]);
             Assert.Equal(string.Empty, data.Rows[1]["DAY"]);
+
+            DataTable negative = Read(Sheet(".xlsx", new object[] { "NAME", "QTY" }, new object[] { "a", -3.5 }), h => h.ExcelToDataTableNoNullWithCLen(true, 2));
+            Assert.Equal("-3.5", negative.Rows[0]["QTY"]);
         }
 
         [Fact]

@@ -58,6 +58,7 @@ namespace HelpLib.ExcelHelper
             // FileMode.Create truncates an existing file at once, before any workbook content
             // exists. This line, the format choice and the style setup below all run outside the
             // try. Their exceptions reach the caller instead of becoming -1.
+            fs?.Close();
             fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
 
             // ".xlsx" is tested before ".xls" because ".xls" also occurs inside ".xlsx". Swapping
@@ -68,6 +69,13 @@ namespace HelpLib.ExcelHelper
                 workbook = new XSSFWorkbook();
             else if (fileName.IndexOf(".xls") > 0) // 2003版本
                 workbook = new HSSFWorkbook();
+
+            // A name with neither extension gives no workbook: the file is closed and -1 returned.
+            if (workbook == null)
+            {
+                fs.Close();
+                return -1;
+            }
 
             ICellStyle cellStyle_Head = workbook.CreateCellStyle();
             IFont boldFont = workbook.CreateFont();
@@ -222,7 +230,7 @@ namespace HelpLib.ExcelHelper
 
                             row2.CreateCell(j).SetCellValue(string.Empty);
                         }
-                        count = 1;
+                        count = 2;
                     }
                 }
                 else
@@ -263,6 +271,11 @@ namespace HelpLib.ExcelHelper
                                     // count is the sheet row of the current cell. The fill is
                                     // copied to the same column in the two sheet rows written just
                                     // before it, so three stacked cells share one colour.
+                                    // The first data row has no data rows above it to share it.
+                                    if (i == 0)
+                                    {
+                                        continue;
+                                    }
                                     ICell cell1 = sheet.GetRow(count - 1).GetCell(j);
                                     ICell cell2 = sheet.GetRow(count - 2).GetCell(j);
 
@@ -306,7 +319,8 @@ namespace HelpLib.ExcelHelper
         {
             // A file name with neither extension reaches the null check below and returns -1. By
             // then the file has already been created or truncated, and fs stays open until
-            // Dispose.
+            // the next call or Dispose.
+            fs?.Close();
             fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
             if (fileName.IndexOf(".xlsx") > 0) // 2007版本
                 workbook = new XSSFWorkbook();
@@ -479,7 +493,7 @@ namespace HelpLib.ExcelHelper
                                 row1.CreateCell(j).SetCellValue(data.Columns[j].ColumnName);
                                 row2.CreateCell(j).SetCellValue(string.Empty);
                             }
-                            allRowCount = 1;
+                            allRowCount = 2;
                         }
                     }
                     else
@@ -508,6 +522,10 @@ namespace HelpLib.ExcelHelper
                                     {
                                         cell.CellStyle = lstColor_Cell[(Convert.ToInt32(dicSplitCode[id]) - 1) % 20];
 
+                                        if (i == 0)
+                                        {
+                                            continue;
+                                        }
                                         ICell cell1 = sheet.GetRow(allRowCount - 1).GetCell(j);
                                         ICell cell2 = sheet.GetRow(allRowCount - 2).GetCell(j);
 
@@ -524,8 +542,8 @@ namespace HelpLib.ExcelHelper
 
                 }
                 workbook.Write(fs); //写入到excel
-                // fs is left open after writing. The file handle is released only when Dispose is
-                // called.
+                fs.Close();
+                // Closing fs after writing flushes the file and releases its handle.
                 return allRowCount;
             }
             catch (Exception ex)
@@ -542,7 +560,7 @@ namespace HelpLib.ExcelHelper
         /// Reads one sheet into a DataTable of string values. The first row of the sheet, index 0,
         /// decides how many columns are read. Cells to the right of its last cell in later rows are
         /// ignored. Missing cells stay DBNull. Returns null on any error after writing the message
-        /// to the console. The file stays open in fs until Dispose.
+        /// to the console. The file stays open in fs until the next call or Dispose.
         /// </summary>
         public DataTable ExcelToDataTable(bool isFirstRowColumn, string sheetName = null)
         {
@@ -551,6 +569,7 @@ namespace HelpLib.ExcelHelper
             int startRow = 0;
             try
             {
+                fs?.Close();
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 // Path.GetExtension keeps the dot, so the ".xlsx" test must come first, because
                 // ".xls" is found inside ".xlsx" too. The comparison is case-sensitive.
@@ -690,6 +709,7 @@ namespace HelpLib.ExcelHelper
             int startRow = 0;
             try
             {
+                fs?.Close();
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 if (Path.GetExtension(fileName).IndexOf(".xlsx") >= 0) // 2007版本
                     workbook = new XSSFWorkbook(fs);
@@ -809,6 +829,7 @@ namespace HelpLib.ExcelHelper
             int startRow = 0;
             try
             {
+                fs?.Close();
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 if (Path.GetExtension(fileName).IndexOf(".xlsx") >= 0) // 2007版本
                     workbook = new XSSFWorkbook(fs);
@@ -880,13 +901,11 @@ namespace HelpLib.ExcelHelper
                                 {
                                     if (row.GetCell(j).CellType == CellType.Numeric) // Excel date fix
                                     {
-                                        // IsDateValue is not consulted here. Any numeric cell
-                                        // whose text is not plain digits with an optional fraction
-                                        // goes through FromOADate. That covers date-formatted
-                                        // cells, but also text such as "-3". A number outside the
-                                        // range FromOADate accepts throws, and the method returns
-                                        // null.
-                                        if (!IsNumeric(row.GetCell(j).ToString()))
+                                        // As in the other readers, a numeric cell goes through
+                                        // FromOADate only when its text reads as a date and is not
+                                        // plain digits with an optional fraction, so a number such
+                                        // as "-3" stays a number.
+                                        if (IsDateValue(row.GetCell(j).ToString()) && !IsNumeric(row.GetCell(j).ToString()))
                                         {
                                             DateTime cellValue = DateTime.FromOADate(Convert.ToDouble(row.GetCell(j).NumericCellValue));
                                             // In a custom format string, "/" is the current
@@ -937,6 +956,7 @@ namespace HelpLib.ExcelHelper
             int startRow = 0;
             try
             {
+                fs?.Close();
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 if (Path.GetExtension(fileName).IndexOf(".xlsx") >= 0) // 2007版本
                     workbook = new XSSFWorkbook(fs);
@@ -1078,6 +1098,7 @@ namespace HelpLib.ExcelHelper
             int startRow = 0;
             try
             {
+                fs?.Close();
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 if (Path.GetExtension(fileName).IndexOf(".xlsx") >= 0) // 2007版本
                     workbook = new XSSFWorkbook(fs);
@@ -1201,6 +1222,7 @@ namespace HelpLib.ExcelHelper
             int startRow = 0;
             try
             {
+                fs?.Close();
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 if (Path.GetExtension(fileName).IndexOf(".xlsx") >= 0) // 2007版本
                     workbook = new XSSFWorkbook(fs);
@@ -1319,6 +1341,7 @@ namespace HelpLib.ExcelHelper
             int startRow = 0;
             try
             {
+                fs?.Close();
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 if (Path.GetExtension(fileName).IndexOf(".xlsx") >= 0) // 2007版本
                     workbook = new XSSFWorkbook(fs);
@@ -1423,6 +1446,7 @@ namespace HelpLib.ExcelHelper
         /// </summary>
         public int DataTablesToExcelSplitDesignDetail(Dictionary<int, List<DataTable>> dicdata, Dictionary<int, List<string>> dicsheetName, Dictionary<int, List<bool>> dicisColumnWritten, Dictionary<int, List<bool>> dicisColumnBlank, Dictionary<int, List<Dictionary<int, string>>> dicColor = null)
         {
+            fs?.Close();
             fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
             if (fileName.IndexOf(".xlsx") > 0) // 2007版本
                 workbook = new XSSFWorkbook();
@@ -1599,7 +1623,7 @@ namespace HelpLib.ExcelHelper
                                     row1.CreateCell(j).SetCellValue(data.Columns[j].ColumnName);
                                     row2.CreateCell(j).SetCellValue(string.Empty);
                                 }
-                                allRowCount = 1;
+                                allRowCount = 2;
                             }
                         }
                         else
@@ -1623,6 +1647,7 @@ namespace HelpLib.ExcelHelper
                                 // seventh data row (i = 0, 7, 14, ...), and the fill is copied to
                                 // the same column in the six sheet rows above. Palette selection
                                 // works as elsewhere: group "8" gives index 7, CORNFLOWER_BLUE.
+                                // The first data row has no data rows above it to share it.
                                 if (b_lstColorIsNotNull && j > 1 && (i % 7) == 0)//横着6个要划分
                                 {
                                     if (DBNull.Value != data.Rows[i][j] && !string.IsNullOrEmpty(data.Rows[i][j].ToString()))
@@ -1632,6 +1657,10 @@ namespace HelpLib.ExcelHelper
                                         {
                                             cell.CellStyle = lstColor_Cell[(Convert.ToInt32(dicSplitCode[id]) - 1) % 20];
 
+                                            if (i == 0)
+                                            {
+                                                continue;
+                                            }
                                             ICell cell1 = sheet.GetRow(allRowCount - 1).GetCell(j);//6个要划分
                                             ICell cell2 = sheet.GetRow(allRowCount - 2).GetCell(j);
                                             ICell cell3 = sheet.GetRow(allRowCount - 3).GetCell(j);
@@ -1659,6 +1688,7 @@ namespace HelpLib.ExcelHelper
                 }
 
                 workbook.Write(fs); //写入到excel
+                fs.Close();
                 // Returns the row count of the last sheet written, not a total over all groups.
                 return allRowCount;
             }
@@ -1682,12 +1712,19 @@ namespace HelpLib.ExcelHelper
             List<ICellStyle> lstColor = new List<ICellStyle>();
             bool b_lstColorIsNotNull = false;
 
+            fs?.Close();
             fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
 
             if (fileName.IndexOf(".xlsx") > 0) // 2007版本
                 workbook = new XSSFWorkbook();
             else if (fileName.IndexOf(".xls") > 0) // 2003版本
                 workbook = new HSSFWorkbook();
+
+            if (workbook == null)
+            {
+                fs.Close();
+                return -1;
+            }
 
             ICellStyle cellStyle_Head = workbook.CreateCellStyle();
             IFont boldFont = workbook.CreateFont();
@@ -1834,7 +1871,7 @@ namespace HelpLib.ExcelHelper
 
                             row2.CreateCell(j).SetCellValue(string.Empty);
                         }
-                        count = 1;
+                        count = 2;
                     }
                 }
                 else
@@ -1849,9 +1886,9 @@ namespace HelpLib.ExcelHelper
                     {
                         // Columns from index numcol on are written as numeric cells, and with the
                         // default -1 every column qualifies. Each such value must convert to
-                        // decimal. An empty or DBNull value yields "", Convert.ToDecimal throws,
-                        // and the export returns -1.
-                        if (j >= numcol)
+                        // decimal. An empty or DBNull value yields "" and is written as an empty
+                        // text cell.
+                        if (j >= numcol && !string.IsNullOrEmpty(data.Rows[i][j].ToString()))
                         {
                             var k = data.Rows[i][j].ToString();
                             // Math.Round without a MidpointRounding argument rounds halves to
@@ -1878,6 +1915,10 @@ namespace HelpLib.ExcelHelper
                                 {
                                     cell.CellStyle = lstColor[(Convert.ToInt32(dicSplitCode[id]) - 1) % 20];
 
+                                    if (i == 0)
+                                    {
+                                        continue;
+                                    }
                                     ICell cell1 = sheet.GetRow(count - 1).GetCell(j);
                                     ICell cell2 = sheet.GetRow(count - 2).GetCell(j);
 
@@ -1919,6 +1960,7 @@ namespace HelpLib.ExcelHelper
 
             List<ICellStyle> lstColor = new List<ICellStyle>();
 
+            fs?.Close();
             fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
 
 
@@ -2048,6 +2090,7 @@ namespace HelpLib.ExcelHelper
         /// </summary>
         public int DataTablesToExcelFormat(List<DataTable> lstdata, List<string> lstsheetName, List<bool> lstisColumnWritten, List<bool> lstisColumnBlank, List<DataTable> lstCols, List<Dictionary<int, string>> lstColor = null)
         {
+            fs?.Close();
             fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
             if (fileName.IndexOf(".xlsx") > 0) // 2007版本
                 workbook = new XSSFWorkbook();
@@ -2214,7 +2257,7 @@ namespace HelpLib.ExcelHelper
                                 row1.CreateCell(j).SetCellValue(data.Columns[j].ColumnName);
                                 row2.CreateCell(j).SetCellValue(string.Empty);
                             }
-                            allRowCount = 1;
+                            allRowCount = 2;
                         }
                     }
                     else
@@ -2287,6 +2330,10 @@ namespace HelpLib.ExcelHelper
                                     {
                                         cell.CellStyle = lstColor_Cell[(Convert.ToInt32(dicSplitCode[id]) - 1) % 20];
 
+                                        if (i == 0)
+                                        {
+                                            continue;
+                                        }
                                         ICell cell1 = sheet.GetRow(allRowCount - 1).GetCell(j);
                                         ICell cell2 = sheet.GetRow(allRowCount - 2).GetCell(j);
 
@@ -2303,6 +2350,7 @@ namespace HelpLib.ExcelHelper
 
                 }
                 workbook.Write(fs); //写入到excel
+                fs.Close();
                 return allRowCount;
             }
             catch (Exception ex)
