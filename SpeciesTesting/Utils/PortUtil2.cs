@@ -12,7 +12,7 @@ namespace SpeciesTesting.Utils
         //全局变量
         public static SerialPort com = new SerialPort();
         private static SerialPort ComDevice = new SerialPort();
-        private static string[] getbyteToHexStr = null;
+        private static string[] hexBytes = null;
         public static string ret = "0.000";
         //函数
         public static bool OpenCom(string portname)
@@ -33,7 +33,7 @@ namespace SpeciesTesting.Utils
 
                 // Clears the previous reading so a newly opened port never shows a weight left
                 // over from another port.
-                getbyteToHexStr = null;
+                hexBytes = null;
                 ret = "0.000";
 
                 com.Open();
@@ -64,33 +64,33 @@ namespace SpeciesTesting.Utils
                 byte[] buf = new byte[n];
                 com.Read(buf, 0, n);
 
-                int cc = 0;
-                getbyteToHexStr = StringUtil.byteToHexStr(buf);
+                int frameCount = 0;
+                hexBytes = StringUtil.byteToHexStr(buf);
                 // Fewer than six bytes means no whole frame, so the reading stays "0.000".
-                if (getbyteToHexStr.Length < 6)
+                if (hexBytes.Length < 6)
                 {
                     return ret;
                 }
                 string tmpWeightData = "0.000";
-                // Only the last whole six-byte frame is used; with 14 bytes cc is 2, the frame
+                // Only the last whole six-byte frame is used; with 14 bytes frameCount is 2, the frame
                 // starts at index 6, and bytes 12 and 13 are ignored.
-                cc = getbyteToHexStr.Length / 6;
+                frameCount = hexBytes.Length / 6;
                 // Only a last frame starting with FF is parsed; otherwise another read is made,
                 // up to retries times, ret holds its result and this call returns it. When no
                 // read gives such a frame, the result is null, as for an error.
-                while (getbyteToHexStr[6 * (cc - 1)] != "FF")
+                if (hexBytes[6 * (frameCount - 1)] != "FF")
                 {
                     ret = retries > 0 ? ReceiveDataArray(retries - 1) : null;
                     return ret;
                 }
-                string weighttwo = getbyteToHexStr[6 * (cc - 1) + 4];
-                string weighttho = getbyteToHexStr[6 * (cc - 1) + 3];
-                string weightonet = getbyteToHexStr[6 * (cc - 1) + 2];
+                string highDigits = hexBytes[6 * (frameCount - 1) + 4];
+                string middleDigits = hexBytes[6 * (frameCount - 1) + 3];
+                string lowDigits = hexBytes[6 * (frameCount - 1) + 2];
                 // Hex pairs are always two digits, so Left and Right split byte 3 into its two
                 // digits around a decimal point.
-                string weightone = string.Format("{0}.{1}", StringUtil.Left(weighttho, 1), StringUtil.Right(weighttho, 1));
+                string middleWithPoint = string.Format("{0}.{1}", StringUtil.Left(middleDigits, 1), StringUtil.Right(middleDigits, 1));
                 // The frame FF xx 56 34 12 xx gives "12" + "3.4" + "56" = "123.456".
-                tmpWeightData = string.Format("{0}{1}{2}", weighttwo, weightone, weightonet);
+                tmpWeightData = string.Format("{0}{1}{2}", highDigits, middleWithPoint, lowDigits);
 
                 ret = Convert.ToDecimal(tmpWeightData).ToString();
                 return ret;

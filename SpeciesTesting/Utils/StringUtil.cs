@@ -19,7 +19,7 @@ namespace SpeciesTesting.Utils
         /// This is read once. Only "0" turns info logging off; any other value, or a missing key,
         /// leaves it on.
         /// </summary>
-        private static string wirtelogflg = ConfigurationManager.AppSettings["IsWriteLog"];
+        private static string writeLogFlag = ConfigurationManager.AppSettings["IsWriteLog"];
 
         /// <summary>
         /// 功能描述    ：    写日志
@@ -27,7 +27,7 @@ namespace SpeciesTesting.Utils
         /// </summary>
         public static void WriteInfoLog(string msg)
         {
-            if (wirtelogflg == "0") { return; }
+            if (writeLogFlag == "0") { return; }
             WriteLogFile("Info", msg);
         }
         /// <summary>
@@ -79,7 +79,7 @@ namespace SpeciesTesting.Utils
             {
                 // A null argument converts to 0 and counts as numeric. Strings are parsed with the
                 // current culture.
-                decimal curnum = Convert.ToDecimal(str);
+                Convert.ToDecimal(str);
                 return true;
             }
             catch (Exception)
@@ -93,10 +93,10 @@ namespace SpeciesTesting.Utils
         public static ObservableCollection<string> GetPorts()
         {
             ObservableCollection<string> listPorts = new ObservableCollection<string>();
-            string[] _PortNames = SerialPort.GetPortNames();
-            foreach (string i in _PortNames)
+            string[] portNames = SerialPort.GetPortNames();
+            foreach (string port in portNames)
             {
-                listPorts.Add(i);
+                listPorts.Add(port);
             }
             // When fewer than four ports are found, COM1 to COM50 are listed, followed by any
             // detected name not among them, such as COM51.
@@ -108,7 +108,7 @@ namespace SpeciesTesting.Utils
                 {
                     listPorts.Add(string.Format("COM{0}", i));
                 }
-                foreach (string port in _PortNames)
+                foreach (string port in portNames)
                 {
                     if (!listPorts.Contains(port))
                     {
@@ -150,8 +150,7 @@ namespace SpeciesTesting.Utils
             {
                 length = param.Length;
             }
-            string result = param.Substring(0, length);
-            return result;
+            return param.Substring(0, length);
         }
         /// <summary>
         /// 功能描述    ：    从字符串的右边开始截取指定长度的字符串
@@ -168,8 +167,7 @@ namespace SpeciesTesting.Utils
             {
                 return param;
             }
-            string result = param.Substring(param.Length - length, length);
-            return result;
+            return param.Substring(param.Length - length, length);
         }
         /// <summary>
         /// 功能描述    ：    返回指定字符串中的指定长度的字符串
@@ -184,8 +182,7 @@ namespace SpeciesTesting.Utils
                 return string.Empty;
             }
             //获取所有数据
-            string result = param.Substring(startIndex, length);
-            return result;
+            return param.Substring(startIndex, length);
         }
         /// <summary>
         /// 功能描述    ：    返回指定字符串中的指定长度的字符串
@@ -194,8 +191,7 @@ namespace SpeciesTesting.Utils
         public static string Mid(string param, int startIndex)
         {
             //获取所有数据
-            string result = param.Substring(startIndex);
-            return result;
+            return param.Substring(startIndex);
         }
 
 
