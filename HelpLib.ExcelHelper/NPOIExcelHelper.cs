@@ -80,7 +80,7 @@ namespace HelpLib.ExcelHelper
             ICellStyle cellStyle_Head = workbook.CreateCellStyle();
             IFont boldFont = workbook.CreateFont();
             // 700 is the bold step of the font weight scale, where 400 is normal.
-            boldFont.Boldweight = (short)700;
+            boldFont.Boldweight = (short)FontBoldWeight.Bold;
             cellStyle_Head.SetFont(boldFont);
 
             // The twenty fills are indexed palette colours, which both workbook formats accept.
@@ -262,8 +262,8 @@ namespace HelpLib.ExcelHelper
                                 if (dicSplitCode.ContainsKey(id))
                                 {
                                     // The group number in dicSplitCode is 1-based and wraps every
-                                    // 20 colours. "1" and "21" both give index 0 (AQUA), and "23"
-                                    // gives index 2 (LIGHT_YELLOW). The value must parse as an
+                                    // 20 colours. "1" and "21" both give index 0 (Aqua), and "23"
+                                    // gives index 2 (LightYellow). The value must parse as an
                                     // integer of 1 or more. "0" gives index -1, which throws
                                     // inside the try, so the whole export returns -1.
                                     cell.CellStyle = lstColor[(Convert.ToInt32(dicSplitCode[id]) - 1) % 20];
@@ -664,7 +664,7 @@ namespace HelpLib.ExcelHelper
                                                 // day are kept. string.Format writes literal slashes
                                                 // with no zero padding, so month 3 and day 5 appear
                                                 // as "3" and "5".
-                                                DateTime cellValue = DateTime.FromOADate(Convert.ToDouble(row.GetCell(j).NumericCellValue));
+                                                DateTime cellValue = DateTime.FromOADate(row.GetCell(j).NumericCellValue);
                                                 dataRow[j] = string.Format("{0}/{1}/{2}", cellValue.Year, cellValue.Month, cellValue.Day);
                                             }
                                             else
@@ -780,7 +780,7 @@ namespace HelpLib.ExcelHelper
                                         {
                                             if (!IsNumeric(row.GetCell(j).ToString()))
                                             {
-                                                DateTime cellValue = DateTime.FromOADate(Convert.ToDouble(row.GetCell(j).NumericCellValue));
+                                                DateTime cellValue = DateTime.FromOADate(row.GetCell(j).NumericCellValue);
                                                 dataRow[j] = string.Format("{0}/{1}/{2}", cellValue.Year, cellValue.Month, cellValue.Day);
                                             }
                                             else
@@ -907,7 +907,7 @@ namespace HelpLib.ExcelHelper
                                         // as "-3" stays a number.
                                         if (IsDateValue(row.GetCell(j).ToString()) && !IsNumeric(row.GetCell(j).ToString()))
                                         {
-                                            DateTime cellValue = DateTime.FromOADate(Convert.ToDouble(row.GetCell(j).NumericCellValue));
+                                            DateTime cellValue = DateTime.FromOADate(row.GetCell(j).NumericCellValue);
                                             // In a custom format string, "/" is the current
                                             // culture's date separator, not a literal slash, so
                                             // this output depends on the culture. Month and day
@@ -1174,7 +1174,7 @@ namespace HelpLib.ExcelHelper
                                         {
                                             if (!IsNumeric(row.GetCell(j).ToString()))
                                             {
-                                                DateTime cellValue = DateTime.FromOADate(Convert.ToDouble(row.GetCell(j).NumericCellValue));
+                                                DateTime cellValue = DateTime.FromOADate(row.GetCell(j).NumericCellValue);
                                                 dataRow[j] = string.Format("{0}/{1}/{2}", cellValue.Year, cellValue.Month, cellValue.Day);
                                             }
                                             else
@@ -1299,7 +1299,7 @@ namespace HelpLib.ExcelHelper
                                         // then returns null. The hyphens in this format are
                                         // literal, so the result does not depend on the culture's
                                         // date separator.
-                                        dataRow[j] = DateTime.FromOADate(Convert.ToDouble(row.GetCell(j).NumericCellValue)).ToString("yyyy-MM-dd");
+                                        dataRow[j] = DateTime.FromOADate(row.GetCell(j).NumericCellValue).ToString("yyyy-MM-dd");
                                     }
                                     else
                                     {
@@ -1646,7 +1646,7 @@ namespace HelpLib.ExcelHelper
                                 // Groups here are seven rows high. Colouring is decided on every
                                 // seventh data row (i = 0, 7, 14, ...), and the fill is copied to
                                 // the same column in the six sheet rows above. Palette selection
-                                // works as elsewhere: group "8" gives index 7, CORNFLOWER_BLUE.
+                                // works as elsewhere: group "8" gives index 7, CornflowerBlue.
                                 // The first data row has no data rows above it to share it.
                                 if (b_lstColorIsNotNull && j > 1 && (i % 7) == 0)//横着6个要划分
                                 {
@@ -1728,7 +1728,7 @@ namespace HelpLib.ExcelHelper
 
             ICellStyle cellStyle_Head = workbook.CreateCellStyle();
             IFont boldFont = workbook.CreateFont();
-            boldFont.Boldweight = (short)700;
+            boldFont.Boldweight = (short)FontBoldWeight.Bold;
             cellStyle_Head.SetFont(boldFont);
 
             if (dicSplitCode != null && dicSplitCode.Count > 0)
@@ -1890,12 +1890,11 @@ namespace HelpLib.ExcelHelper
                         // text cell.
                         if (j >= numcol && !string.IsNullOrEmpty(data.Rows[i][j].ToString()))
                         {
-                            var k = data.Rows[i][j].ToString();
                             // Math.Round without a MidpointRounding argument rounds halves to
                             // even. 1.23445 becomes 1.2344, and 1.23455 becomes 1.2346. The result
                             // is then converted to double for the cell.
-                            decimal data1 = Math.Round(Convert.ToDecimal(k), 4);  //保留四位小数 
-                            row.CreateCell(j, NPOI.SS.UserModel.CellType.Numeric).SetCellValue(Convert.ToDouble(data1));
+                            decimal rounded = Math.Round(Convert.ToDecimal(data.Rows[i][j].ToString()), 4);  //保留四位小数 
+                            row.CreateCell(j, NPOI.SS.UserModel.CellType.Numeric).SetCellValue(Convert.ToDouble(rounded));
                         }
                         else
                         {
@@ -2022,7 +2021,7 @@ namespace HelpLib.ExcelHelper
                             }
                             else
                             {
-                                int isdeciamp = Convert.ToInt32(dr[0]["ISDECIMAL"]);
+                                int isDecimal = Convert.ToInt32(dr[0]["ISDECIMAL"]);
                                 // DBNull and empty strings both give "" here. They are written as
                                 // empty text cells, never as 0.
                                 if (string.IsNullOrEmpty(data.Rows[i][j].ToString()))
@@ -2037,7 +2036,7 @@ namespace HelpLib.ExcelHelper
                                     // zeros, so how many show depends on the cell format. Other
                                     // text, such as "-1.5" held as a string, has to be a valid
                                     // integer for Convert.ToInt32, or the export returns -1.
-                                    if (isdeciamp == 1)
+                                    if (isDecimal == 1)
                                     {
                                         row.CreateCell(j, NPOI.SS.UserModel.CellType.Numeric).SetCellValue(Convert.ToDouble(data.Rows[i][j]));
                                     }
@@ -2233,7 +2232,7 @@ namespace HelpLib.ExcelHelper
 
                     bool b_lstisColumnWritten = lstisColumnWritten[sheetCount];
                     bool b_lstisColumnBlank = lstisColumnBlank[sheetCount];
-                    DataTable dr_col = lstCols[sheetCount];
+                    DataTable dtColType = lstCols[sheetCount];
                     //写入Header
                     if (b_lstisColumnWritten)
                     {
@@ -2273,7 +2272,7 @@ namespace HelpLib.ExcelHelper
                         for (j = 0; j < data.Columns.Count; ++j)
                         {
                             string colname = data.Columns[j].ColumnName;
-                            DataRow[] dr = dr_col.Select(string.Format("NAME = '{0}'", colname.Replace("'", "''")));
+                            DataRow[] dr = dtColType.Select(string.Format("NAME = '{0}'", colname.Replace("'", "''")));
                             if (dr == null || dr.Length <= 0)
                             {
                                 row.CreateCell(j).SetCellValue(data.Rows[i][j].ToString());
@@ -2288,14 +2287,14 @@ namespace HelpLib.ExcelHelper
                                 }
                                 else
                                 {
-                                    int isdeciamp = Convert.ToInt32(dr[0]["ISDECIMAL"]);
+                                    int isDecimal = Convert.ToInt32(dr[0]["ISDECIMAL"]);
                                     if (string.IsNullOrEmpty(data.Rows[i][j].ToString()))
                                     {
                                         row.CreateCell(j).SetCellValue(data.Rows[i][j].ToString());
                                     }
                                     else
                                     {
-                                        if (isdeciamp == 1)
+                                        if (isDecimal == 1)
                                         {
                                             row.CreateCell(j, NPOI.SS.UserModel.CellType.Numeric).SetCellValue(Convert.ToDouble(data.Rows[i][j]));
                                         }
